@@ -1,0 +1,14 @@
+using ComputerHardware;
+using Math_Algorithm;
+using Measure_Process;
+
+namespace WindowsFormsApplication2
+{
+    public partial class Form1 : System.Windows.Forms.Form
+    {
+
+		#region ------------------------Function-----------------
+
+        #endregion
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Windows.Forms;
+using Excel = Microsoft.Office.Interop.Excel;
+
+
+namespace WindowsFormsApplication2
+{
+    public partial class Form1 : Form
+    {        
+        
+        /// <summary>
+        /// Holds one user scale as doubles and flags, while CustomerScale_Tab.Scale_Parameter keeps
+        /// the same kind of values as bytes and Int32.
+        /// </summary>
+        public class DB_TCustomerScale
+        {
+            //Parameter
+            public string strSCALE_NAME = "";      
+            /// <summary>
+            /// Every numeric field starts at zero and both strings start empty, so an unfilled
+            /// instance reads as all zeros.
+            /// </summary>
+            public UInt32 SCALE_NUMBER = Convert.ToUInt32(0);
+            public double HLIMIT_nD = Convert.ToDouble(0);
+            public double LLIMIT_nD = Convert.ToDouble(0);
+            public double HLIMIT_ALARM = Convert.ToDouble(0);
+            public double LLIMIT_ALARM = Convert.ToDouble(0);
+            public double HLIMIT = Convert.ToDouble(0);
+            public double LLIMIT = Convert.ToDouble(0);
+            public string DEMENSION = "";
+            public UInt32 DECIAML = Convert.ToUInt32(0);
+            public UInt32 DISPPOSITION = Convert.ToUInt32(0);
+            public UInt32 LCD0_DISPINFO = Convert.ToUInt32(0);
+            public UInt32 LCD1_DISPINFO = Convert.ToUInt32(0);
+            public UInt32 SCALE_STATUS = Convert.ToUInt32(0);
+
+            //ATC PARAMETER
+            public UInt32 UNIT = Convert.ToUInt32(0);
+            public UInt32 SWITCH_LLA = Convert.ToUInt32(0);
+            public UInt32 SWITCH_HLA = Convert.ToUInt32(0);
+            public UInt32 SWITCH_ATC = Convert.ToUInt32(0);
+            public UInt32 MEASURE_UNIT_EQS_TEMPUNIT = Convert.ToUInt32(0);
+            public UInt32 ATC_RANGE = Convert.ToUInt32(0);
+            public UInt32 MULTI_NUMBER = Convert.ToUInt32(0);
+
+            /// <summary>
+            /// Both tables are fixed at 128 entries, matching Scale_Data.uiData_Number, and are
+            /// never resized here.
+            /// </summary>
+            public double[] dData_nD = new double[128];
+            public double[] dData = new double[128];
+
+        }
+    }
+}
