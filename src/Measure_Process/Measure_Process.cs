@@ -1179,6 +1179,7 @@ namespace Measure_Process
                if (NextIndex > Meter_Status_1.ScaleQuality) NextIndex = 1;
            }
             Meter_Status_1.CurrentScaleNo = NextIndex;
+            ScaleManager.bCurrent_PC_Scale_Number = NextIndex;
             Sent_Command = RefrProCommand.SetScale ;
             Comm_Mission();
             return SerialData_ErrStat;
