@@ -8,7 +8,6 @@ using Status = Measure_Process.Measure_Process.RefrPro_SendRev_ErrStat;
 
 namespace WindowsFormsApplication2.Tests
 {
-    [Collection("COM_PORTS")]
     public class MeterTests : IDisposable
     {
         readonly string ports = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

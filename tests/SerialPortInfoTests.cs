@@ -6,7 +6,6 @@ using Xunit;
 
 namespace WindowsFormsApplication2.Tests
 {
-    [Collection("COM_PORTS")]
     public class SerialPortInfoTests
     {
         [Fact]
