@@ -25,17 +25,19 @@ namespace WindowsFormsApplication2.Tests
             return meter.ErrorEventCode;
         }
 
+        static object[] Loaded(Measure_Process.MEAS_SCALE_PARAMETER scale)
+        {
+            return new object[] { scale.Scale_Number_InMeter, scale.Scale_Name, scale.Scale_Unit, scale.DecimalPoint,
+                scale.Alarm_Low_Limit, scale.Alarm_High_Limit, scale.Alarm_Low_On, scale.Alarm_High_On };
+        }
+
         [Fact]
         public void ScaleInitLoadsEachBlockIntoItsSlot()
         {
             var meter = new Measure_Process.Measure_Process();
             Assert.Equal(0, Load(meter, new[] { "SCALE_SETTING:" }, Block("4", "Brix", "%", 1, 10, 50, 1, 0), Block("1", "Salt", "g", 2, 5, 20, 0, 1)));
-            Assert.Equal(new object[] { "4", "Brix", "%", 1u, 10.0, 50.0, true, false },
-                new object[] { meter.SCALE[0].Scale_Number_InMeter, meter.SCALE[0].Scale_Name, meter.SCALE[0].Scale_Unit, meter.SCALE[0].DecimalPoint,
-                    meter.SCALE[0].Alarm_Low_Limit, meter.SCALE[0].Alarm_High_Limit, meter.SCALE[0].Alarm_Low_On, meter.SCALE[0].Alarm_High_On });
-            Assert.Equal(new object[] { "1", "Salt", "g", 2u, 5.0, 20.0, false, true },
-                new object[] { meter.SCALE[1].Scale_Number_InMeter, meter.SCALE[1].Scale_Name, meter.SCALE[1].Scale_Unit, meter.SCALE[1].DecimalPoint,
-                    meter.SCALE[1].Alarm_Low_Limit, meter.SCALE[1].Alarm_High_Limit, meter.SCALE[1].Alarm_Low_On, meter.SCALE[1].Alarm_High_On });
+            Assert.Equal(new object[] { "4", "Brix", "%", 1u, 10.0, 50.0, true, false }, Loaded(meter.SCALE[0]));
+            Assert.Equal(new object[] { "1", "Salt", "g", 2u, 5.0, 20.0, false, true }, Loaded(meter.SCALE[1]));
         }
 
         [Fact]

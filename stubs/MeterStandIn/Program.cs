@@ -117,9 +117,10 @@ namespace MeterStandIn
                     return Reply("CZ" + current.ToString("X2") + Hex4(reading - zero) + Hex4(temperature) + (char)(0x80 | (zeroOk ? 0 : 0x02)));
                 case "ED":
                     int address = Convert.ToInt32(payload.Substring(0, 4), 16);
+                    string[] data = Enumerable.Range(0, 8).Select(i => payload.Substring(4 + 2 * i, 2)).ToArray();
                     for (int i = 0; i < 8; i++)
-                        memory[(address + i) & 0xFFFF] = Convert.ToByte(payload.Substring(4 + 2 * i, 2), 16);
-                    Console.WriteLine("ED " + payload.Substring(0, 4) + ": " + string.Join(" ", Enumerable.Range(0, 8).Select(i => payload.Substring(4 + 2 * i, 2))));
+                        memory[(address + i) & 0xFFFF] = Convert.ToByte(data[i], 16);
+                    Console.WriteLine("ED " + payload.Substring(0, 4) + ": " + string.Join(" ", data));
                     return Reply("ED");
                 default:
                     return Reply("a");
