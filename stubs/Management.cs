@@ -39,7 +39,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         internal readonly List<ManagementObject> objects = new List<ManagementObject>();
 
@@ -47,11 +47,19 @@ namespace System.Management
         {
             return objects.GetEnumerator();
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObject
+    public class ManagementObject : IDisposable
     {
         public readonly PropertyDataCollection Properties = new PropertyDataCollection();
+
+        public void Dispose()
+        {
+        }
     }
 
     public class PropertyDataCollection
@@ -63,10 +71,20 @@ namespace System.Management
             get
             {
                 if (!values.ContainsKey(propertyName))
-                    throw new ArgumentException("Not found", "propertyName");
+                    throw new ManagementException(ManagementStatus.NotFound);
                 return new PropertyData { Value = values[propertyName] };
             }
         }
+    }
+
+    public class ManagementException : Exception
+    {
+        public ManagementException(ManagementStatus errorCode) : base(errorCode.ToString())
+        {
+            ErrorCode = errorCode;
+        }
+
+        public ManagementStatus ErrorCode { get; private set; }
     }
 
     public class PropertyData

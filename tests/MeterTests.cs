@@ -18,7 +18,7 @@ namespace WindowsFormsApplication2.Tests
         {
             Directory.CreateDirectory(ports);
             Environment.SetEnvironmentVariable("COM_PORTS", ports);
-            meterStandIn = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MeterStandIn.exe") + " COM3 1250 25.00")
+            meterStandIn = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MeterStandIn.exe") + " COM3 1250 25.00 40")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -51,8 +51,11 @@ namespace WindowsFormsApplication2.Tests
 
             Assert.Equal(Status.UARTOPENFAILED, new Measure_Process.Measure_Process().RefrProtocol_Init("tty3", 0));
             Process.Start("ln", "-s /dev/null " + Path.Combine(ports, "COM5")).WaitForExit();
+            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+            Stopwatch wait = Stopwatch.StartNew();
             using (var silent = new Measure_Process.Measure_Process())
                 Assert.Equal(Status.NoRev, silent.RefrProtocol_Init("COM5", 0));
+            Assert.True((Process.GetCurrentProcess().TotalProcessorTime - cpu).TotalMilliseconds < wait.ElapsedMilliseconds / 2);
         }
 
         [Fact]
@@ -93,6 +96,7 @@ namespace WindowsFormsApplication2.Tests
             Assert.Equal(12.5, Current.Scale_Reading);
             Assert.Equal(25.0, Current.Temperature_Reading);
             Assert.False(meter.Meter_Reading_1.IsMeasureOverBandAlarm);
+            Assert.Equal(new[] { false, true }, new[] { meter.Meter_Reading_1.IsMeasureOverCCDLimit, meter.Meter_Reading_1.IsTempratureUplover });
 
             meter.SCALE[meter.ScaleManager.bCurrent_Index - 1].Alarm_High_Limit = 10;
             meter.Setting_Para();

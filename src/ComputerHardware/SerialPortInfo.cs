@@ -32,26 +32,31 @@ namespace ComputerHardware
                 // member must match a WMI class.
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from " + hardType))
                 {
-                    ManagementObjectCollection hardInfos = searcher.Get();
-                    foreach (ManagementObject hardInfo in hardInfos)
+                    using (ManagementObjectCollection hardInfos = searcher.Get())
                     {
-                        // Objects without a value for the property are skipped instead of failing
-                        // on ToString.
-                        if (hardInfo.Properties[propKey].Value != null)
+                        foreach (ManagementObject hardInfo in hardInfos)
                         {
-                            if (hardInfo.Properties[propKey].Value.ToString().Contains("COM"))
+                            using (hardInfo)
                             {
-                                strs.Add(hardInfo.Properties[propKey].Value.ToString());
+                                // Objects without a value for the property are skipped instead of failing
+                                // on ToString.
+                                if (hardInfo.Properties[propKey].Value != null)
+                                {
+                                    if (hardInfo.Properties[propKey].Value.ToString().Contains("COM"))
+                                    {
+                                        strs.Add(hardInfo.Properties[propKey].Value.ToString());
+                                    }
+                                }
                             }
                         }
                     }
                 }
                 return strs.ToArray();
             }
-            catch (ArgumentException)
+            catch (ManagementException e) when (e.ErrorCode == ManagementStatus.NotFound)
             {
-                // An unknown property name throws ArgumentException from the indexer, so callers
-                // get null instead of an empty array.
+                // An unknown property name throws ManagementException (NotFound) from the indexer,
+                // so callers get null instead of an empty array.
                 return null;
             }
             finally { strs = null; }

@@ -165,8 +165,8 @@ namespace Measure_Process
         private System.Timers.Timer SendWaitTimer = new System.Timers.Timer();        
         private byte Readingtime = 0;
         private int RevLength = 0;
-        private bool RevComplete = false;
-        private int SendWaitTime = 0;                   
+        private volatile bool RevComplete = false;
+        private volatile int SendWaitTime = 0;                   
 
         public Measure_Process()
         {
@@ -463,7 +463,7 @@ namespace Measure_Process
             }
             if ((ValidData == false) || ((FirstPos + 2) >= EndPos))
             {
-                return ValidData;
+                return false;
             }
             
             
@@ -857,9 +857,9 @@ namespace Measure_Process
                             else
                                 Meter_Reading_1.IsTempratureOverLimit = false;
                             if ((Temp & 0x40) != 0)
-                                Meter_Reading_1.IsMeasureOverCCDLimit = true;
+                                Meter_Reading_1.IsTempratureUplover = true;
                             else
-                                Meter_Reading_1.IsMeasureOverCCDLimit = false;
+                                Meter_Reading_1.IsTempratureUplover = false;
                             break;
                         default:
                             break;
@@ -1105,11 +1105,12 @@ namespace Measure_Process
             // A closed port or the 50 ms write timeout makes Write throw out to the caller.
             SerialPort1.Write(SendData, 0, Length);
             SendWaitTime=1;            
-            // Spins the calling thread until the quiet-time check marks the reply complete or
+            // Waits on the calling thread until the quiet-time check marks the reply complete or
             // about 1.9 s pass (19 ticks, from 1 to 20). The timer events run on pool threads
             // meanwhile.
             while (RevComplete == false && SendWaitTime < 20)
 	        {
+                System.Threading.Thread.Sleep(1);
 	        }            
 	        SerialRevTimer.Enabled = false;
 	        SendWaitTimer.Enabled = false;

@@ -1,7 +1,8 @@
 // Meter stand-in: a plain meter on a serial line, for running the program without the device.
 // socat makes the port, a pty at $COM_PORTS/<name> for the program joined to this program's pipes;
 // every reply is computed from the meter's state below, and each data write is printed.
-// Usage: mono MeterStandIn.exe <name> <reading> <temperature>, e.g. COM3 1250 25.00
+// Usage: mono MeterStandIn.exe <name> <reading> <temperature> [<status bits>], e.g. COM3 1250 25.00,
+// where the status bits (hex, e.g. 40 for temperature overflow) go into each reading's status byte.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -24,13 +25,14 @@ namespace MeterStandIn
         static bool[] lowOn = new bool[256];
         static bool[] highOn = Enumerable.Repeat(true, 256).ToArray();
         static bool multiple, celsius = true, sound, zeroOk = true;
-        static int reading, temperature, zero;
+        static int reading, temperature, zero, status;
         static byte[] memory = new byte[0x10000];
 
         static void Main(string[] args)
         {
             reading = int.Parse(args[1]);
             temperature = (int)Math.Round(double.Parse(args[2], CultureInfo.InvariantCulture) * 100);
+            status = args.Length > 3 ? Convert.ToInt32(args[3], 16) : 0;
             string port = Path.Combine(Environment.GetEnvironmentVariable("COM_PORTS") ?? ".", args[0]);
             Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " STDIO")
             {
@@ -108,7 +110,7 @@ namespace MeterStandIn
                     return Reply("BN");
                 case "DM":
                     bool over = (lowOn[current] && reading < lowLimit[current]) || (highOn[current] && reading > highLimit[current]);
-                    return Reply("DM" + current.ToString("X2") + Hex4(reading) + Hex4(temperature) + (char)(0x80 | (over ? 0x02 : 0)) + decimalPoint[current].ToString("X"));
+                    return Reply("DM" + current.ToString("X2") + Hex4(reading) + Hex4(temperature) + (char)(0x80 | status | (over ? 0x02 : 0)) + decimalPoint[current].ToString("X"));
                 case "CL":
                     zero = reading;
                     return Reply("CL" + Hex4(reading) + Hex4(temperature));
