@@ -52,8 +52,8 @@ namespace Measure_Process
         private const byte FirstByte = 123;
         private const byte ADByte = 64;
         private const byte EndByte = 125;
-        private const byte LFByte = 13;
-        private const byte CRByte = 10;
+        private const byte CRByte = 13;
+        private const byte LFByte = 10;
 
         public MEAS_SCALE_PARAMETER CurrentSCALE;        
         
@@ -1060,8 +1060,8 @@ namespace Measure_Process
 
             Data[DataLength] = Temp1;
             DataLength++;
-            Data[DataLength] = LFByte;
-            Data[DataLength + 1] = CRByte;
+            Data[DataLength] = CRByte;
+            Data[DataLength + 1] = LFByte;
             DataLength += 2;
 
             return DataLength;
