@@ -99,7 +99,7 @@ namespace Math_Algorithm
             {
                 for (int i = 0; i < 128; i++)
 	            {
-                    gPoints[i].x = Convert.ToDouble(x0+(i*range/127));
+                    gPoints[i].x = x0+(i*range/127);
                     // Each output point uses its own nearest three inputs, so the curve is pieced
                     // from local parabolas.
                     points = GetTheNearestThreePoint(points2, gPoints[i].x);

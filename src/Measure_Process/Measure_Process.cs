@@ -272,7 +272,7 @@ namespace Measure_Process
                 {
                     SerialPort1.Close();
                 }
-                catch (System.ArgumentException AgEx)
+                catch (System.ArgumentException)
                 {
                     ErrStat = RefrPro_SendRev_ErrStat.UARTCLOSEFAILED;
                     return ErrStat;
@@ -312,7 +312,7 @@ namespace Measure_Process
             {
                 SerialPort1.Open();
             }
-            catch (System.ArgumentException AgEx)
+            catch (System.ArgumentException)
             {
                 ErrStat = RefrPro_SendRev_ErrStat.UARTOPENFAILED;
                 return ErrStat;
@@ -395,9 +395,7 @@ namespace Measure_Process
         private static void ValueToASC(byte[] data, uint value, int num)
         {
 
-            uint tempvalue = 0;            
-
-            tempvalue = Convert.ToUInt32(value);
+            uint tempvalue = value;            
             if (num < 2)
             {
                 return;
@@ -429,7 +427,6 @@ namespace Measure_Process
             int FirstPos, EndPos, i;
             byte CheckSum = 0;
             int Checksum = 0;
-            int DataStart;
             int DataLength;
 
             DataLength = RevLength;
@@ -641,12 +638,12 @@ namespace Measure_Process
                                 dDecimal = Math.Pow(10, SCALE[ScaleManager.bCurrent_Index - 1].DecimalPoint_ForAlgorithm);
 
                                 strTemp = RevString.Substring(5, 4);
-                                dTemp = Convert.ToDouble(ASCToValue(strTemp, 4));
+                                dTemp = ASCToValue(strTemp, 4);
                                 UpLoadMeterPara.LowLimit_Alarm_Value = dTemp;
                                 SCALE[ScaleManager.bCurrent_Index - 1].Alarm_Low_Limit = UpLoadMeterPara.LowLimit_Alarm_Value / dDecimal;
 
                                 strTemp = RevString.Substring(9, 4);
-                                dTemp = Convert.ToDouble(ASCToValue(strTemp, 4));
+                                dTemp = ASCToValue(strTemp, 4);
                                 UpLoadMeterPara.HighLimit_Alarm_Value = dTemp;
                                 SCALE[ScaleManager.bCurrent_Index - 1].Alarm_High_Limit = UpLoadMeterPara.HighLimit_Alarm_Value / dDecimal;
 
@@ -752,21 +749,21 @@ namespace Measure_Process
                             // CL, CM and CH replies: offsets 2-5 hold the raw value and 6-9 the
                             // raw temperature, both stored unscaled.
                             strTemp = RevString.Substring(2, 4);
-                            Meter_Status_1.Cal_Zero = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_Zero = ASCToValue(strTemp, 4);
                             strTemp = RevString.Substring(6, 4);
-                            Meter_Status_1.Cal_Zero_Temp = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_Zero_Temp = ASCToValue(strTemp, 4);
                             break;
                         case "M":   //中點校正
                             strTemp = RevString.Substring(2, 4);
-                            Meter_Status_1.Cal_Mid = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_Mid = ASCToValue(strTemp, 4);
                             strTemp = RevString.Substring(6, 4);
-                            Meter_Status_1.Cal_Mid_Temp = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_Mid_Temp = ASCToValue(strTemp, 4);
                             break;
                         case "H":   //右端點校正
                             strTemp = RevString.Substring(2, 4);
-                            Meter_Status_1.Cal_High = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_High = ASCToValue(strTemp, 4);
                             strTemp = RevString.Substring(6, 4);
-                            Meter_Status_1.Cal_High_Temp = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Cal_High_Temp = ASCToValue(strTemp, 4);
                             break;
                         case "R":
                             break;
@@ -780,9 +777,9 @@ namespace Measure_Process
                             if (ScaleManager.bCurrent_Index == 0xFF)
                             { SerialData_ErrStat = RefrPro_SendRev_ErrStat.RevParaLimit; return; }
                             strTemp = RevString.Substring(4, 4);
-                            Meter_Status_1.Check_Zero = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Check_Zero = ASCToValue(strTemp, 4);
                             strTemp = RevString.Substring(8, 4);
-                            Meter_Status_1.Check_Zero_Temp = (int)ASCToValue(strTemp, 4);
+                            Meter_Status_1.Check_Zero_Temp = ASCToValue(strTemp, 4);
 
                             // In the CZ status byte, bit 0x02 set means zero is not OK, the
                             // reverse of bit 0x10 in the AS flags.
@@ -821,12 +818,12 @@ namespace Measure_Process
                             dDecimal = Math.Pow(10, SCALE[ScaleManager.bCurrent_Index - 1].DecimalPoint_ForAlgorithm);
 
                             strTemp = RevString.Substring(4, 4);
-                            dTemp = Convert.ToDouble(ASCToValue(strTemp, 4));
+                            dTemp = ASCToValue(strTemp, 4);
                             dTemp /= dDecimal;
                             SCALE[ScaleManager.bCurrent_Index - 1].Scale_Reading = dTemp;
 
                             strTemp = RevString.Substring(8, 4);
-                            dTemp = Convert.ToDouble(ASCToValue(strTemp, 4));
+                            dTemp = ASCToValue(strTemp, 4);
                             // Temperature always has two decimals: "09C4" (2500) gives 25.00.
                             dTemp /= 100;
                             SCALE[ScaleManager.bCurrent_Index - 1].Temperature_Reading = dTemp;
@@ -1168,8 +1165,7 @@ namespace Measure_Process
         }
         public RefrPro_SendRev_ErrStat Switch_Scale()
         {
-           byte NextIndex = 0 ;
-            NextIndex = Meter_Status_1.CurrentScaleNo;
+           byte NextIndex = Meter_Status_1.CurrentScaleNo;
            // Steps to the next scale number and wraps to 1 after ScaleQuality; 0xFF and 0xFE also
            // restart at 1. For example, with ScaleQuality 5, scale 5 is followed by 1.
            if (NextIndex == 0xFF || (NextIndex +1)== 0xFF)

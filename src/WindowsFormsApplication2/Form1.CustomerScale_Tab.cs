@@ -30,8 +30,8 @@ namespace WindowsFormsApplication2
             /// <summary>
             /// Both counters start at zero, so a new table holds no bytes to send.
             /// </summary>
-            public UInt32 uiTTM_Length = Convert.ToUInt32(0);
-            public UInt32 uiTTM_PointToCurrent = Convert.ToUInt32(0);
+            public UInt32 uiTTM_Length = 0;
+            public UInt32 uiTTM_PointToCurrent = 0;
             /// <summary>
             /// Both load methods have empty bodies, so calling them leaves the buffer unchanged.
             /// </summary>
@@ -55,16 +55,16 @@ namespace WindowsFormsApplication2
                 public const string strPara_Head = "PARAMETER:";
                 //parameter
                 public string strScale_Name = "UnDefined UserScale";
-                public byte bScale_Number = Convert.ToByte(0);
-                public byte bLCD0_Define = Convert.ToByte(0);
-                public byte bLCD1_Define = Convert.ToByte(0);
-                public byte bDcimal_Point = Convert.ToByte(0);
-                public byte bMultiple = Convert.ToByte(0);
-                public Int32 iRange = Convert.ToInt32(0);
-                public Int32 iLow_Boundary = Convert.ToInt32(0);
-                public Int32 iLow_LimitAlarm = Convert.ToInt32(0);
-                public Int32 iHigh_LimitAlarm = Convert.ToInt32(0);
-                public byte bScale_Status = Convert.ToByte(0);
+                public byte bScale_Number = 0;
+                public byte bLCD0_Define = 0;
+                public byte bLCD1_Define = 0;
+                public byte bDcimal_Point = 0;
+                public byte bMultiple = 0;
+                public Int32 iRange = 0;
+                public Int32 iLow_Boundary = 0;
+                public Int32 iLow_LimitAlarm = 0;
+                public Int32 iHigh_LimitAlarm = 0;
+                public byte bScale_Status = 0;
             }
             public class Scale_Data
             {

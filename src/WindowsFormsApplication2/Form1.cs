@@ -20,28 +20,28 @@ namespace WindowsFormsApplication2
             /// Every numeric field starts at zero and both strings start empty, so an unfilled
             /// instance reads as all zeros.
             /// </summary>
-            public UInt32 SCALE_NUMBER = Convert.ToUInt32(0);
-            public double HLIMIT_nD = Convert.ToDouble(0);
-            public double LLIMIT_nD = Convert.ToDouble(0);
-            public double HLIMIT_ALARM = Convert.ToDouble(0);
-            public double LLIMIT_ALARM = Convert.ToDouble(0);
-            public double HLIMIT = Convert.ToDouble(0);
-            public double LLIMIT = Convert.ToDouble(0);
+            public UInt32 SCALE_NUMBER = 0;
+            public double HLIMIT_nD = 0;
+            public double LLIMIT_nD = 0;
+            public double HLIMIT_ALARM = 0;
+            public double LLIMIT_ALARM = 0;
+            public double HLIMIT = 0;
+            public double LLIMIT = 0;
             public string DEMENSION = "";
-            public UInt32 DECIAML = Convert.ToUInt32(0);
-            public UInt32 DISPPOSITION = Convert.ToUInt32(0);
-            public UInt32 LCD0_DISPINFO = Convert.ToUInt32(0);
-            public UInt32 LCD1_DISPINFO = Convert.ToUInt32(0);
-            public UInt32 SCALE_STATUS = Convert.ToUInt32(0);
+            public UInt32 DECIAML = 0;
+            public UInt32 DISPPOSITION = 0;
+            public UInt32 LCD0_DISPINFO = 0;
+            public UInt32 LCD1_DISPINFO = 0;
+            public UInt32 SCALE_STATUS = 0;
 
             //ATC PARAMETER
-            public UInt32 UNIT = Convert.ToUInt32(0);
-            public UInt32 SWITCH_LLA = Convert.ToUInt32(0);
-            public UInt32 SWITCH_HLA = Convert.ToUInt32(0);
-            public UInt32 SWITCH_ATC = Convert.ToUInt32(0);
-            public UInt32 MEASURE_UNIT_EQS_TEMPUNIT = Convert.ToUInt32(0);
-            public UInt32 ATC_RANGE = Convert.ToUInt32(0);
-            public UInt32 MULTI_NUMBER = Convert.ToUInt32(0);
+            public UInt32 UNIT = 0;
+            public UInt32 SWITCH_LLA = 0;
+            public UInt32 SWITCH_HLA = 0;
+            public UInt32 SWITCH_ATC = 0;
+            public UInt32 MEASURE_UNIT_EQS_TEMPUNIT = 0;
+            public UInt32 ATC_RANGE = 0;
+            public UInt32 MULTI_NUMBER = 0;
 
             /// <summary>
             /// Both tables are fixed at 128 entries, matching Scale_Data.uiData_Number, and are
