@@ -47,8 +47,8 @@ namespace WindowsFormsApplication2
             /// Both tables are fixed at 128 entries, matching Scale_Data.uiData_Number, and are
             /// never resized here.
             /// </summary>
-            public double[] dData_nD = new double[128];
-            public double[] dData = new double[128];
+            public double[] dData_nD = new double[CustomerScale_Tab.Scale_Data.uiData_Number];
+            public double[] dData = new double[CustomerScale_Tab.Scale_Data.uiData_Number];
 
         }
     }
